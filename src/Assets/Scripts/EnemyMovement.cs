@@ -119,7 +119,7 @@ public class EnemyMovement : NetworkBehaviour
 
     public void TransitionToState(EnemyState newState)
     {
-        NetworkCurrentState = newState;
+        CurrentState = newState;
         switch (CurrentState)
         {
             case EnemyState.Idle:
