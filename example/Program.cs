@@ -27,29 +27,29 @@ Host.SetAxis("Mouse ScrollWheel", 0f);
 Say($"Camera distance {scene.Transposer.m_CameraDistance}, virtual camera on: {scene.VirtualCamera.enabled}");
 
 Say("Wait for the enemy to patrol");
-RunUntil(State.Patrol, 11f);
+scene.RunUntil(State.Patrol, 11f);
 scene.Model.SendMessage("PlayFootstepSound");
 scene.Run(4f);
 MakeNoise();
-RunUntil(State.Patrol, 12f);
+scene.RunUntil(State.Patrol, 12f);
 
 Say("The player steps into the enemy's sight");
 player.position = enemy.position + enemy.forward * 6f;
-RunUntil(State.Chase, 1f);
+scene.RunUntil(State.Chase, 1f);
 Say("The player steps back out of sight, then runs off");
 Vector3 away = (player.position - enemy.position).normalized;
 player.position = enemy.position + away * 11f;
-RunUntil(State.MoveToLastKnownPosition, 1f);
+scene.RunUntil(State.MoveToLastKnownPosition, 1f);
 player.position += away * 20f;
-RunUntil(State.Patrol, 5f);
+scene.RunUntil(State.Patrol, 5f);
 Say("The player steps into the enemy's sight again");
 player.position = enemy.position + enemy.forward * 5f;
-RunUntil(State.Attack, 3f);
+scene.RunUntil(State.Attack, 3f);
 AnimationEvent("EnableWeaponCollider");
 scene.Frame();
 Say($"Player health {scene.Player.GetComponent<PlayerHealth>().CurrentHealth}, state {scene.Player.GetComponent<PlayerMovement>().CurrentState}, body velocity {scene.Body.GetComponent<Rigidbody>().velocity}");
 AnimationEvent("AttackAnimationComplete");
-RunUntil(State.Idle, 3f);
+scene.RunUntil(State.Idle, 3f);
 
 MakeNoise();
 Say("The enemy is knocked down; its hips come to rest 1.5 m aside");
@@ -83,8 +83,6 @@ Say("Leave the dungeon: DestroyAmbience, twice");
 scene.Audio.DestroyAmbience();
 scene.Audio.DestroyAmbience();
 Say("Done");
-
-void RunUntil(State state, float maxSeconds) => scene.RunUntil(() => scene.Enemy.CurrentState == state, maxSeconds);
 
 void Say(string text) => Console.WriteLine($"[{Time.time:F1}s] > {text}");
 

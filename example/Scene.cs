@@ -101,6 +101,8 @@ public class Scene
 
     public void Run(float seconds) => RunUntil(() => false, seconds);
 
+    public bool RunUntil(State state, float maxSeconds) => RunUntil(() => Enemy.CurrentState == state, maxSeconds);
+
     public bool RunUntil(Func<bool> condition, float maxSeconds)
     {
         for (float time = 0f; time < maxSeconds - FrameStep / 2; time += FrameStep)

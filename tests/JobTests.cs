@@ -13,7 +13,7 @@ public class JobTests : SceneTest
     {
         _scene.Run(2.9f);
         Assert.Equal(State.Idle, EnemyState);
-        Assert.True(RunUntil(State.Patrol, 7.3f));
+        Assert.True(_scene.RunUntil(State.Patrol, 7.3f));
         Assert.Equal(2f, _scene.Agent.speed);
         GameObject first = _scene.DestinationPoints.Single(IsHeadedTo);
 
@@ -30,14 +30,14 @@ public class JobTests : SceneTest
     {
         _scene.Frame();
         PlacePlayer(new Vector3(4f, 0f, 4f));
-        Assert.True(RunUntil(State.Chase, 0.3f));
+        Assert.True(_scene.RunUntil(State.Chase, 0.3f));
         Assert.Equal(4f, _scene.Agent.speed);
         Assert.Contains("FMOD plays event:/Enemy/ChaseStarted", _log.ToString());
 
         PlacePlayer(new Vector3(8f, 0f, 8f));
-        Assert.True(RunUntil(State.MoveToLastKnownPosition, 0.3f));
+        Assert.True(_scene.RunUntil(State.MoveToLastKnownPosition, 0.3f));
         PlacePlayer(new Vector3(30f, 0f, 30f));
-        Assert.True(RunUntil(State.Patrol, 3f));
+        Assert.True(_scene.RunUntil(State.Patrol, 3f));
         Assert.InRange(Vector3.Distance(new Vector3(8f, 0f, 8f), _scene.Enemy.transform.position), 0f, 0.7f);
     }
 
@@ -46,7 +46,7 @@ public class JobTests : SceneTest
     {
         _scene.Frame();
         PlacePlayer(new Vector3(0f, 0f, 5f));
-        Assert.True(RunUntil(State.Attack, 2f));
+        Assert.True(_scene.RunUntil(State.Attack, 2f));
         _scene.Model.SendMessage("EnableWeaponCollider");
         _scene.Frame();
 
@@ -59,7 +59,7 @@ public class JobTests : SceneTest
 
         Vector3 attackedFrom = _scene.Enemy.transform.position;
         _scene.Model.SendMessage("AttackAnimationComplete");
-        Assert.True(RunUntil(State.Idle, 2f));
+        Assert.True(_scene.RunUntil(State.Idle, 2f));
         Assert.InRange(Vector3.Distance(attackedFrom, _scene.Enemy.transform.position), 2.5f, 3f);
     }
 
@@ -74,9 +74,9 @@ public class JobTests : SceneTest
 
         _scene.Run(1.9f);
         Assert.Equal(State.WaitAfterNoise, EnemyState);
-        Assert.True(RunUntil(State.InvestigateNoise, 0.3f));
+        Assert.True(_scene.RunUntil(State.InvestigateNoise, 0.3f));
         AssertNear(_scene.Noise.transform.position, _scene.Agent.destination);
-        Assert.True(RunUntil(State.Patrol, 3.5f));
+        Assert.True(_scene.RunUntil(State.Patrol, 3.5f));
     }
 
     [Fact]

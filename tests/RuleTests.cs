@@ -50,7 +50,7 @@ public class RuleTests : SceneTest
 
         _scene.Frame();
         PlacePlayer(_scene.Enemy.transform.position + _scene.Enemy.transform.forward * 3f);
-        Assert.True(RunUntil(State.Chase, 0.3f));
+        Assert.True(_scene.RunUntil(State.Chase, 0.3f));
     }
 
     [Fact]

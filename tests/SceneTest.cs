@@ -20,8 +20,6 @@ public abstract class SceneTest
 
     protected EnemyMovement.EnemyState EnemyState => _scene.Enemy.CurrentState;
 
-    protected bool RunUntil(EnemyMovement.EnemyState state, float maxSeconds) => _scene.RunUntil(() => EnemyState == state, maxSeconds);
-
     protected void PlacePlayer(Vector3 position) => _scene.Player.transform.position = position;
 
     protected static void AssertNear(Vector3 expected, Vector3 actual) => Assert.True(Vector3.Distance(expected, actual) < 0.01f, $"expected {expected}, got {actual}");
