@@ -9,6 +9,8 @@ public class NetworkBehaviour : MonoBehaviour
 {
     // Set by the host (Host.Set) on the local player's objects.
     public bool isLocalPlayer { get; private set; }
+    // Off on a client's copy (Host.Set).
+    public bool isServer { get; private set; } = true;
 }
 
 public class SyncVarAttribute : Attribute { }

@@ -319,33 +319,25 @@ public class Collider : Behaviour
     internal bool Touches(Vector3 center, float otherRadius) => Vector3.Distance(center, transform.position) <= radius + otherRadius;
 }
 
-public struct RaycastHit
-{
-    public Collider collider;
-    public float distance;
-}
+public struct RaycastHit { }
 
 public static class Physics
 {
     public static Collider[] OverlapSphere(Vector3 position, float radius, int layerMask) => Colliders(layerMask).Where(collider => collider.Touches(position, radius)).ToArray();
 
-    // A ray that starts inside a collider does not hit it.
+    // A ray that starts inside a collider does not hit it. No caller reads the hit.
     public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance, int layerMask)
     {
-        hitInfo = new RaycastHit { distance = maxDistance };
+        hitInfo = new RaycastHit();
         direction = direction.normalized;
-        foreach (Collider collider in Colliders(layerMask))
+        return Colliders(layerMask).Any(collider =>
         {
             Vector3 toCenter = collider.transform.position - origin;
             float along = Vector3.Dot(toCenter, direction);
             float halfChordSquared = collider.radius * collider.radius - (Vector3.Dot(toCenter, toCenter) - along * along);
             float distance = along - (float)Math.Sqrt(Math.Max(halfChordSquared, 0f));
-            if (halfChordSquared >= 0f && distance >= 0f && distance <= hitInfo.distance)
-            {
-                hitInfo = new RaycastHit { collider = collider, distance = distance };
-            }
-        }
-        return hitInfo.collider != null;
+            return halfChordSquared >= 0f && distance >= 0f && distance <= maxDistance;
+        });
     }
 
     private static IEnumerable<Collider> Colliders(int layerMask) => Host.Live<Collider>().Where(collider => collider.enabled && (layerMask & (1 << collider.gameObject.layer)) != 0);

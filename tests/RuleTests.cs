@@ -83,11 +83,14 @@ public class RuleTests : SceneTest
     }
 
     [Fact]
-    public void CameraOfAPlayerThatIsNotLocalStaysOff()
+    public void OnAClientTheCameraOfAnotherPlayerStaysOffAndTheEnemyIsLeftToTheServer()
     {
         Host.Set(_scene.CameraMovement, "isLocalPlayer", false);
-        _scene.Frame();
+        Host.Set(_scene.Enemy, "isServer", false);
+        PlacePlayer(new Vector3(4f, 0f, 4f));
+        _scene.Run(10.5f);
         Assert.False(_scene.VirtualCamera.enabled);
+        Assert.Equal((State.Idle, false), (EnemyState, _scene.Agent.hasPath));
     }
 
     [Fact]

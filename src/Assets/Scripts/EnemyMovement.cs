@@ -67,6 +67,11 @@ public class EnemyMovement : NetworkBehaviour
 
     private void Start()
     {
+        if (!isServer)
+        {
+            return;
+        }
+        
         ChangeEnemySpeed(patrolSpeed);
         
         TransitionToState(EnemyState.Idle);
@@ -74,6 +79,11 @@ public class EnemyMovement : NetworkBehaviour
 
     private void Update()
     {
+        if (!isServer)
+        {
+            return;
+        }
+        
         switch (CurrentState)
         {
             case EnemyState.Idle:
