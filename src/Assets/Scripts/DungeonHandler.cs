@@ -21,11 +21,11 @@ public class DungeonHandler : MonoBehaviour
         }
     }
 
-    public void HideAllButCurrentRooms(List<RoomHandler> roomsToHide)
+    public void HideAllButCurrentRooms(List<RoomHandler> currentRooms)
     {
         foreach (var roomHandler in rooms)
         {
-            if (!roomsToHide.Contains(roomHandler))
+            if (!currentRooms.Contains(roomHandler))
             {
                 roomHandler.HideRoom();
             }

@@ -285,8 +285,8 @@ public class EnemyMovement : NetworkBehaviour
         _anim.SetBool("isStandingUp", false);
         _anim.SetBool("isAttacking", false);
         
-        Vector3 walkBackDirection = transform.position - (transform.forward * 3f);
-        _agent.SetDestination(walkBackDirection);
+        Vector3 walkBackPosition = transform.position - (transform.forward * 3f);
+        _agent.SetDestination(walkBackPosition);
     }
 
     private void InitializeRagdollState()
