@@ -71,9 +71,9 @@ public class CameraMovement : NetworkBehaviour
     private void HandleCameraZoom()
     {
         // Dolly zoom with framing transposer
-        if (_componentBase is CinemachineFramingTransposer)
+        if (_componentBase is CinemachineFramingTransposer framingTransposer)
         {
-            (_componentBase as CinemachineFramingTransposer).m_CameraDistance += Input.GetAxis("Mouse ScrollWheel") * -zoomSpeed;
+            framingTransposer.m_CameraDistance += Input.GetAxis("Mouse ScrollWheel") * -zoomSpeed;
         }
     }
 }

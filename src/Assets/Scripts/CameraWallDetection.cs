@@ -18,11 +18,9 @@ public class CameraWallDetection : MonoBehaviour
         if (player) {
 
             Vector3 directionToPlayer = player.position - Camera.main.transform.position;
-            Vector3 cameraForward = Camera.main.transform.forward;
             float rayDistance = directionToPlayer.magnitude;
 
-            RaycastHit hit;
-            Physics.Raycast(Camera.main.transform.position, directionToPlayer.normalized, out hit, rayDistance, wallLayer);
+            Physics.Raycast(Camera.main.transform.position, directionToPlayer.normalized, out _, rayDistance, wallLayer);
         }
     }
 }
