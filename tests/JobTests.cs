@@ -5,7 +5,7 @@ using UnityEngine;
 using Xunit;
 using State = EnemyMovement.EnemyState;
 
-// One test a job of ../shared/JOBS.md; the camera wall check runs in the camera's frames.
+// One test for each thing the game does; the camera wall check runs in the camera's frames.
 public class JobTests : SceneTest
 {
     [Fact]
